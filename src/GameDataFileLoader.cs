@@ -589,7 +589,7 @@ public class GameDataFileLoader : MonoBehaviour {
             string type = (commandNode.Attributes["type"] != null) ? commandNode.Attributes["type"].Value.ToLower() : "change";
             string stateName = (commandNode.Attributes["state"] != null) ? commandNode.Attributes["state"].Value : "";
             // "%" marks a percent value: "10%" keeps the value "10" and sets isPercent, which
-            // picks the Porcent command types.
+            // picks the Percent command types.
             string stateValue = (commandNode.Attributes["value"] != null) ? commandNode.Attributes["value"].Value.Trim(new char[] { '%' }) : null;
             if (stateValue != null) stateValue = ReplaceBoolSymbols(stateValue);
             
@@ -606,8 +606,8 @@ public class GameDataFileLoader : MonoBehaviour {
                 // Player types other than "set" and "change" fall back to Change.
                 switch (type)
                 {
-                    case "set": playerCommandType = isPercent ? PlayerCommandType.SetPorcent : PlayerCommandType.Set; break;
-                    case "change": playerCommandType = isPercent ? PlayerCommandType.ChangePorcent : PlayerCommandType.Change; break;
+                    case "set": playerCommandType = isPercent ? PlayerCommandType.SetPercent : PlayerCommandType.Set; break;
+                    case "change": playerCommandType = isPercent ? PlayerCommandType.ChangePercent : PlayerCommandType.Change; break;
                 }
 
                 // The "multiply" attribute defaults to true.
@@ -632,11 +632,11 @@ public class GameDataFileLoader : MonoBehaviour {
                 switch (type)
                 {
                     case "set":
-                        entityCommandType = (isPercent) ? EntityCommandType.SetPorcent : EntityCommandType.Set;
+                        entityCommandType = (isPercent) ? EntityCommandType.SetPercent : EntityCommandType.Set;
                         break;
 
                     case "change":
-                        entityCommandType = (isPercent) ? EntityCommandType.ChangePorcent : EntityCommandType.Change;
+                        entityCommandType = (isPercent) ? EntityCommandType.ChangePercent : EntityCommandType.Change;
                         break;
 
                     case "add":

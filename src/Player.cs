@@ -77,7 +77,7 @@ public class Player
 
         // Gold and total_score are read from ObscuredPrefs instead of the per-save states, so
         // OnRestart's InitStates leaves them as they are.
-        var goldState = new State("gold", ObscuredPrefs.GetInt("player_gold", 0));
+        var goldState = new State("gold", ObscuredPrefs.GetInt("gold", 0));
         goldState.OnStateChanged += OnGoldStateChange;
 
         AddPlayerState(goldState, true);
@@ -123,7 +123,6 @@ public class Player
         {
             ObscuredPrefs.SetFloat("total_score", 0f);
         }
-        // Written under "gold", while Init reads "player_gold".
         ObscuredPrefs.SetInt("gold", Convert.ToInt32((float)GetPlayerState("gold").Value));
     }
 

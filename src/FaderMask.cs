@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class FaderMask : MonoBehaviour
+{
+    public void DisableMask()
+    {
+        gameObject.SetActive(false);
+    }
+}
