@@ -56,7 +56,7 @@ public class GameExpression
             {
                 State s;
                 if (m_states.TryGetValue(m.Value, out s))
-                    return "(" + ((float)s.Value).ToString("0.0#########", CultureInfo.InvariantCulture) + ")";
+                    return "(" + double.Parse(((float)s.Value).ToString("R", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture).ToString("0.0#########", CultureInfo.InvariantCulture) + ")";
                 Debug.Log(string.Format("GameExpression: {0} doesn't exist, counted as 0", m.Value));
                 return "0";
             });

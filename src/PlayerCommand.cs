@@ -44,16 +44,13 @@ public class PlayerCommand : Command
             val = Calc((float)state.Value, count);
         }
 
+        float money = 0;
         if (state.Name == "money")
         {
             // Only the net gain counts toward total_score and total_money, e.g. 100 to 150 adds 50
-            // to each.
-            var money = val - (float)state.Value;
-            if (money > 0)
-            {
-                Player.Instance.GetPlayerState("total_score").Value += money;
-                Player.Instance.GetPlayerState("total_money").Value += money;
-            }
+            // to each. They are raised once the money is written, so a reward that their change
+            // sets off adds to the new money instead of being overwritten by it.
+            money = val - (float)state.Value;
         }
         else if (state.Name == "energy")
         {
@@ -108,6 +105,11 @@ public class PlayerCommand : Command
         }
 
         state.Value = val;
+        if (money > 0)
+        {
+            Player.Instance.GetPlayerState("total_score").Value += money;
+            Player.Instance.GetPlayerState("total_money").Value += money;
+        }
     }
 
     protected override void UndoCommand(int count)

@@ -38,14 +38,28 @@ public abstract class GameTest : IDisposable
     {
         Host.Reset();
         Host.Echo = false;
-        foreach (var type in typeof(GameController).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+        foreach (var pair in s_initialStatics)
         {
-            foreach (var f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                if (typeof(Delegate).IsAssignableFrom(f.FieldType))
-                    f.SetValue(null, null);
-            if (type.TypeInitializer != null)
-                type.TypeInitializer.Invoke(null, null);
+            (pair.Value as System.Collections.IList)?.Clear();
+            (pair.Value as System.Collections.IDictionary)?.Clear();
+            if (!pair.Key.IsInitOnly)
+                pair.Key.SetValue(null, pair.Value);
         }
+    }
+
+    /// <summary>
+    /// Reflection can't run a type initializer again (Invoke runs it once per process), so the
+    /// game's static fields are read when the tests load, before any game code runs, and ResetGame
+    /// puts them back; collections are emptied in place, as optimised code keeps a static readonly one.
+    /// </summary>
+    private static System.Collections.Generic.Dictionary<FieldInfo, object> s_initialStatics;
+
+    [System.Runtime.CompilerServices.ModuleInitializer]
+    internal static void ReadInitialStatics()
+    {
+        s_initialStatics = typeof(GameController).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+            .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            .Where(f => !f.IsLiteral).ToDictionary(f => f, f => f.GetValue(null));
     }
 
     protected static string DataFolder

@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace CodeStage.AntiCheat.ObscuredTypes
 {
-    public struct ObscuredFloat
+    public struct ObscuredFloat : System.IFormattable
     {
         private readonly float m_value;
 
@@ -18,6 +18,7 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         public static ObscuredFloat operator ++(ObscuredFloat value) { return value.m_value + 1; }
         public static ObscuredFloat operator --(ObscuredFloat value) { return value.m_value - 1; }
         public override string ToString() { return m_value.ToString(); }
+        public string ToString(string format, System.IFormatProvider provider) { return m_value.ToString(format, provider); }
     }
 
     public struct ObscuredInt
