@@ -261,6 +261,9 @@ public class SceneJobTests : GameTest
         Assert.False(Host.Click("buy_bicycle"));
         Host.ApplicationPause(true);
         Host.ApplicationPause(false);
+        // A window over the fader can't lift it either: the notice takes its clicks.
+        ActionConfirmation.Confirm(null, null);
+        Assert.False(Host.Click("Yes"));
         Host.Run(4);
         Assert.Equal(1, Player.Instance.Day);
         Assert.Equal(200f, Money);
