@@ -285,9 +285,12 @@ public class ServerJobTests : GameTest
     public void BanDisconnectsAndShowsReason()
     {
         StartLoggedIn(Serve());
+        Click("ChatOpen");
         Server.Command("ban 1 too many bots");
         WaitFor(() => Printed("[OnPlayerBan/BanContent/Text] You are banned | too many bots"));
         Assert.True(Printed("Client: disconnected"));
+        // The notice takes the clicks of the window under it, which would lift the fader.
+        Assert.False(Host.Click("ChatClose"));
         Assert.True(GameController.Instance.IsPaused());
     }
 
