@@ -94,9 +94,10 @@ namespace GoogleMobileAds.Api
         public float GetHeightInPixels() { return m_size.Height; }
     }
 
-    public class InterstitialAd
+    /// <summary>An ad shown over the whole screen: loaded at once, no longer loaded once shown.</summary>
+    public abstract class FullScreenAd
     {
-        private readonly string m_unit;
+        protected string m_unit;
         private bool m_loaded;
 
         public event EventHandler<EventArgs> OnAdLoaded;
@@ -105,20 +106,15 @@ namespace GoogleMobileAds.Api
         public event EventHandler<EventArgs> OnAdClosed;
         public event EventHandler<EventArgs> OnAdLeavingApplication;
 
-        public InterstitialAd(string adUnitId)
-        {
-            m_unit = adUnitId;
-        }
-
-        public void LoadAd(AdRequest request)
-        {
-            m_loaded = true;
-            OnAdLoaded?.Invoke(this, EventArgs.Empty);
-        }
-
         public bool IsLoaded()
         {
             return m_loaded;
+        }
+
+        protected void Load()
+        {
+            m_loaded = true;
+            OnAdLoaded?.Invoke(this, EventArgs.Empty);
         }
 
         public void Show()
@@ -126,9 +122,14 @@ namespace GoogleMobileAds.Api
             if (!m_loaded)
                 return;
             m_loaded = false;
-            Debug.Log("InterstitialAd: shown " + m_unit);
+            Debug.Log(GetType().Name + ": shown " + m_unit);
             OnAdOpening?.Invoke(this, EventArgs.Empty);
+            Play();
             OnAdClosed?.Invoke(this, EventArgs.Empty);
+        }
+
+        protected virtual void Play()
+        {
         }
 
         public void Destroy()
@@ -137,11 +138,22 @@ namespace GoogleMobileAds.Api
         }
     }
 
-    public class RewardBasedVideoAd
+    public class InterstitialAd : FullScreenAd
+    {
+        public InterstitialAd(string adUnitId)
+        {
+            m_unit = adUnitId;
+        }
+
+        public void LoadAd(AdRequest request)
+        {
+            Load();
+        }
+    }
+
+    public class RewardBasedVideoAd : FullScreenAd
     {
         private static RewardBasedVideoAd s_instance;
-        private string m_unit;
-        private bool m_loaded;
 
         public static RewardBasedVideoAd Instance
         {
@@ -153,36 +165,19 @@ namespace GoogleMobileAds.Api
             s_instance = null;
         }
 
-        public event EventHandler<EventArgs> OnAdLoaded;
-        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
-        public event EventHandler<EventArgs> OnAdOpening;
         public event EventHandler<EventArgs> OnAdStarted;
         public event EventHandler<Reward> OnAdRewarded;
-        public event EventHandler<EventArgs> OnAdClosed;
-        public event EventHandler<EventArgs> OnAdLeavingApplication;
 
         public void LoadAd(AdRequest request, string adUnitId)
         {
             m_unit = adUnitId;
-            m_loaded = true;
-            OnAdLoaded?.Invoke(this, EventArgs.Empty);
+            Load();
         }
 
-        public bool IsLoaded()
+        protected override void Play()
         {
-            return m_loaded;
-        }
-
-        public void Show()
-        {
-            if (!m_loaded)
-                return;
-            m_loaded = false;
-            Debug.Log("RewardBasedVideoAd: shown " + m_unit);
-            OnAdOpening?.Invoke(this, EventArgs.Empty);
             OnAdStarted?.Invoke(this, EventArgs.Empty);
             OnAdRewarded?.Invoke(this, new Reward { Type = "reward", Amount = 1 });
-            OnAdClosed?.Invoke(this, EventArgs.Empty);
         }
     }
 }
