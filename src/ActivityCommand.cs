@@ -130,9 +130,7 @@ public class ActivityCommand : EntityCommand
                 Player.Instance.AddActivity(ID);
             break;
             default:
-            // Unlike DoCommand there is no ContainsKey check, so the indexer is reached even when
-            // the activity is absent.
-            Activity activity = Player.Instance.Activities[ID];
+            Activity activity = Player.Instance.GetActivity(ID);
             if (activity == null)
             {
                 Debug.LogError(string.Format("Player doesn't have acitivity: {0}", ID));

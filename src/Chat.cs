@@ -180,8 +180,9 @@ public class Chat : MonoBehaviourSingleton<Chat>
 	{
 		using (AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
 		{
-			AndroidJavaObject View = jc.GetStatic<AndroidJavaObject>("currentActivity").Get<AndroidJavaObject>("mUnityPlayer").Call<AndroidJavaObject>("getView");
-
+			using (AndroidJavaObject CurrentActivity = jc.GetStatic<AndroidJavaObject>("currentActivity"))
+			using (AndroidJavaObject UnityPlayer = CurrentActivity.Get<AndroidJavaObject>("mUnityPlayer"))
+			using (AndroidJavaObject View = UnityPlayer.Call<AndroidJavaObject>("getView"))
 			using (AndroidJavaObject Rct = new AndroidJavaObject("android.graphics.Rect"))
 			{
 				View.Call("getWindowVisibleDisplayFrame", Rct);

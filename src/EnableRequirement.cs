@@ -26,7 +26,8 @@ public class EnableRequirement : MonoBehaviour
 
     private void OnRequirementChanged(Requirement r)
     {
-        // A failed check changes nothing, so the object keeps whatever state it last had.
+        // A passed check shows the object, or hides it when m_disableWhenTrue is set; a failed check
+        // does the opposite.
         if (r.Check())
         {
             if (!m_disableWhenTrue)
@@ -37,6 +38,10 @@ public class EnableRequirement : MonoBehaviour
             {
                 this.gameObject.SetActive(false);
             }
+        }
+        else
+        {
+            this.gameObject.SetActive(m_disableWhenTrue);
         }
     }
 }

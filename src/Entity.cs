@@ -145,9 +145,7 @@ public class Entity
                 {
                     if (val > (float) GetState("max_level").Value)
                         state.Value.Value = GetState("max_level").Value;
-                    // This passes the uncapped val. If it is above max_level, SetLevel's range
-                    // check skips it and the command lists are not rebuilt.
-                    SetLevel((int) val, false);
+                    SetLevel((int) (float) state.Value.Value, false);
                 }
             }
         }

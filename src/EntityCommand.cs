@@ -45,7 +45,7 @@ public abstract class EntityCommand : Command
                 inputValue += Value*count*(invert ? -1 : 1);
                 break;
             case EntityCommandType.ChangePercent:
-                inputValue += (inputValue/100f*Value)*count*(invert ? -1 : 1);
+                inputValue = invert ? inputValue / (1 + Value / 100f * count) : inputValue + (inputValue/100f*Value)*count;
                 break;
             case EntityCommandType.Set:
                 inputValue = Value*count;

@@ -60,10 +60,16 @@ public class EntityElement : MonoBehaviour
         set
         {
             // Assigning the same entity again does not subscribe twice; a previous entity's
-            // handlers are not removed here.
+            // handlers and sell commands are dropped.
             if (m_entity != value)
             {
+                if (m_entity != null)
+                {
+                    m_entity.OnDailyExpressionUpdate -= OnDailyExpressionUpdate;
+                    m_entity.OnStateChangedEvent -= OnStateChanged;
+                }
                 m_entity = value;
+                m_sellCommandDecrease = m_sellCommandGiveMoney = null;
                 if (m_entity == null)
                     return;
                 
@@ -150,7 +156,7 @@ public class EntityElement : MonoBehaviour
             m_description.gameObject.SetActive(false);
             return;
         }
-        else if (s != "" && m_description.text != s)
+        else if (s != "" && (m_description.text != s || !m_description.gameObject.activeSelf))
         {
             m_description.gameObject.SetActive(true);
             m_description.text = s;
@@ -184,7 +190,7 @@ public class EntityElement : MonoBehaviour
                 m_sellButtonText.text = string.Format("{0}: {1:$#,0;-$#,0}", LanguageController.GetStringByID("sell").ToUpper(), priceState.Value);
             }
 
-            // Commands are built once, from the first entity seen, and are reused afterwards.
+            // Commands are built once for the current entity, and are reused afterwards.
             if (m_sellCommandDecrease == null)
             {
                 // Exact type checks: subclasses of Item, Activity or Job get no remove command.
@@ -381,8 +387,9 @@ public class EntityElement : MonoBehaviour
             if (i.States.ContainsKey(state.Name + "_max"))
             {
                 stateName = LanguageController.GetStringByID(state.Name, true);
-                // The first letter is capitalized, which needs a non-empty localized name.
-                stateName = char.ToUpper(stateName[0]) + stateName.Substring(1);
+                // The first letter is capitalized when there is a localized name.
+                if (stateName != "")
+                    stateName = char.ToUpper(stateName[0]) + stateName.Substring(1);
                 stateText = string.Format("<color=#{0}>\t • {1}: ( {2:#,0} / {3:#,0} )</color>",
                     DescriptionHelpers.ColorToHex(m_statesColor),
                     stateName,
@@ -392,7 +399,8 @@ public class EntityElement : MonoBehaviour
             else
             {
                 stateName = LanguageController.GetStringByID(state.Name, true);
-                stateName = char.ToUpper(stateName[0]) + stateName.Substring(1);
+                if (stateName != "")
+                    stateName = char.ToUpper(stateName[0]) + stateName.Substring(1);
                 stateText = string.Format("<color=#{0}>\t • {1}: {2:#,0}</color>",
                     DescriptionHelpers.ColorToHex(m_statesColor),
                     stateName,

@@ -38,13 +38,13 @@ public abstract class EntityRequirement : Requirement
                 CachedResult = ((m_entity == null || m_entity.Count() == 0));
             if (m_entity == null)
                 CachedResult = false;
-            if (Operation == "exist")
+            else if (Operation == "exist")
                 CachedResult = (m_entity.Count() > 0);
-            if (Operation == "levelup" || Operation == "can_update")
+            else if (Operation == "levelup" || Operation == "can_update")
                 CachedResult = (m_entity.Level() < m_entity.MaxLevel() && m_entity.CheckLevelUpRequirement());
-            if (Operation == "not_maxlevel")
+            else if (Operation == "not_maxlevel")
                 CachedResult = (m_entity.Level() < m_entity.MaxLevel());
-            if (Operation == "remove")
+            else if (Operation == "remove")
                 CachedResult = m_entity.Count() >= count;
 
             ResultChanged = false;

@@ -34,6 +34,11 @@ public class ColorSchemeBackground : MonoBehaviour
         UpdateBackground();
     }
 
+    private void OnDestroy()
+    {
+        GameController.ColorSchemeChanged -= ColorSchemeChanged;
+    }
+
     private void ColorSchemeChanged(ColorScheme colorScheme)
     {
         UpdateBackground();
@@ -57,6 +62,11 @@ public class ColorSchemeButton : MonoBehaviour
     {
         GameController.ColorSchemeChanged += ColorSchemeChanged;
         UpdateColors();
+    }
+
+    private void OnDestroy()
+    {
+        GameController.ColorSchemeChanged -= ColorSchemeChanged;
     }
 
     private void ColorSchemeChanged(ColorScheme colorScheme)

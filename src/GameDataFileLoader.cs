@@ -461,7 +461,7 @@ public class GameDataFileLoader : MonoBehaviour {
             return states;
         }
 
-        XmlNodeList stateNodeList = node.ChildNodes;
+        XmlNodeList stateNodeList = node.SelectNodes("*");
         foreach (XmlNode stateNode in stateNodeList)
         {
             XmlAttributeCollection attributes = stateNode.Attributes;
@@ -493,7 +493,7 @@ public class GameDataFileLoader : MonoBehaviour {
             return requirements;
         }
 
-        XmlNodeList requirementNodes = node.ChildNodes;
+        XmlNodeList requirementNodes = node.SelectNodes("*");
         foreach (XmlNode requirementNode in requirementNodes)
         {
             Requirement requirement = null;
@@ -580,7 +580,7 @@ public class GameDataFileLoader : MonoBehaviour {
             return commands;
         }
 
-        XmlNodeList commandNodes = node.ChildNodes;
+        XmlNodeList commandNodes = node.SelectNodes("*");
         foreach (XmlNode commandNode in commandNodes)
         {
             Command command = null;

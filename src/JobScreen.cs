@@ -59,7 +59,7 @@ public class JobScreen : MonoBehaviour
             if(e.gameObject.activeSelf && (float)s.Value == 0)
             {
                 e.gameObject.SetActive(false);
-                m_noItemsText.SetActive(true);
+                m_noItemsText.SetActive(!m_allElements.Exists(x => x.gameObject.activeSelf));
             }
             else if (!e.gameObject.activeSelf && (float)s.Value > 0)
             {

@@ -60,9 +60,11 @@ public class Objective
 		}
 
 		// Проверяем открытость
-		CheckRequirementsToOpen();
+		if (!Achieved && !Open)
+			Open = CheckRequirementsToOpen();
 		// Проверяем, можно ли завершить
-		CheckRequirementsToAchieve();
+		if (Open && CheckRequirementsToAchieve())
+			Achieve();
 	}
 
 	public Dictionary<string, State> States { get { return m_states; } }

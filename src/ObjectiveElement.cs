@@ -36,6 +36,11 @@ public class ObjectiveElement : MonoBehaviour
             // events and rebuilds the row.
             if(m_currentObjective != value)
             {
+                if (m_currentObjective != null)
+                {
+                    m_currentObjective.OnOpenChanged -= OnOpen;
+                    m_currentObjective.OnAchieveChanged -= OnAchieveChanged;
+                }
                 m_currentObjective = value;
                 InitObjective();
             }
@@ -132,14 +137,14 @@ public class ObjectiveElement : MonoBehaviour
 
     public virtual void SetDescription(string s)
     {
-        // An empty string hides the description. Non-empty text is set and shown only when it
-        // differs from the current text.
+        // An empty string hides the description. Non-empty text is set and shown when it differs
+        // from the current text or the description is hidden.
         if (s == "" && m_description.gameObject.activeSelf)
         {
             m_description.gameObject.SetActive(false);
             return;
         }
-        if (s != "" && m_description.text != s)
+        if (s != "" && (m_description.text != s || !m_description.gameObject.activeSelf))
         {
             m_description.gameObject.SetActive(true);
             m_description.text = s;

@@ -367,7 +367,7 @@ public class Player
 
     public void RemoveJob(string jobID)
     {
-        if (CurrentJob.ID == jobID)
+        if (CurrentJob != null && CurrentJob.ID == jobID)
         {
             RemoveJob();
         }

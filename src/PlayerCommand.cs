@@ -146,8 +146,9 @@ public class PlayerCommand : Command
                 inputValue = inputValue + (Value * mul * (invert ? -1 : 1));
                 break;
             case PlayerCommandType.ChangePercent:
-                // Percent of the current value, e.g. 200 with Value 10 and mul 1 becomes 220.
-                inputValue = inputValue + ((inputValue / 100) * Value * mul * (invert ? -1 : 1));
+                // Percent of the current value, e.g. 200 with Value 10 and mul 1 becomes 220, and
+                // its undo divides 220 back to 200.
+                inputValue = invert ? inputValue / (1 + Value * mul / 100) : inputValue + ((inputValue / 100) * Value * mul);
                 break;
             case PlayerCommandType.Set:
                 inputValue = Value * mul;

@@ -133,6 +133,8 @@ public class PlayerInfoScreen : MonoBehaviourSingleton<PlayerInfoScreen>
             m_jobName.text = "-";
             m_country.text = "-";
             m_lastLogin.text = "-";
+            m_gold.gameObject.SetActive(false);
+            m_playedTime.gameObject.SetActive(false);
         }
     }
 

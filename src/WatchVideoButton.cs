@@ -81,6 +81,13 @@ public class WatchVideoButton : MonoBehaviour
         }
     }
 
+    private void OnDestroy()
+    {
+        // The doubling is undone when the button goes while a bonus runs, as the timer stops.
+        if (m_started)
+            PlayerCommand.MoneyMultiplier /= 2;
+    }
+
     void OnClick()
     {
         // The button is disabled at once so a second tap cannot ask for another video while this

@@ -158,6 +158,17 @@ public class CoreJobTests : GameTest
         Click("bicycle/SellAll");
         Assert.Equal(new[] { 180f, 100f }, new[] { Money, S("max_energy") });
         Assert.Null(Player.Instance.GetItem("bicycle"));
+
+        // A data file with a comment among its commands, and a visible state with no text.
+        GameDataFileLoader.Init(new[] { new TextAsset("<ItemsData><item id=\"watch\"><states><state name=\"sell_price\" value=\"40\"/>" +
+            "<state name=\"shine\" value=\"3\" visible=\"true\"/></states><commands><!-- daily --><player state=\"mood\" value=\"1\"/></commands></item></ItemsData>") });
+        row.CurrentEntity = GameData.Items["watch"];
+        new ItemCommand(EntityCommandType.Add, "watch").Execute();
+        Host.Frame();
+        Assert.Contains("\t • +1 mood / day", Shown("bicycle/Description"));
+        Click("bicycle/Sell");
+        Assert.Equal(220f, Money);
+        Assert.Null(Player.Instance.GetItem("watch"));
     }
 
     [Fact]
@@ -178,6 +189,11 @@ public class CoreJobTests : GameTest
         Assert.Equal("[NotificationCenter/objective_achieved/Text] OBJECTIVE ACHIEVED: get a job", Shown("objective_achieved/Text"));
         Assert.True(Visible("Objectives/courier_career"));
         Assert.Equal("[NotificationCenter/objective_open/Text] NEW OBJECTIVE: courier career", Shown("objective_open/Text"));
+        // A row given another objective no longer follows the first one.
+        Host.Find("ObjectivesList/Objectives").transform.GetChild(2).GetComponent<ObjectiveElement>().CurrentObjective = GameData.Objectives["courier_career"];
+        PlayerState("total_money").Value = 300;
+        Assert.True(GameData.Objectives["first_fortune"].Open);
+        Assert.False(Visible("Objectives/first_fortune"));
     }
 
     [Fact]
@@ -258,6 +274,15 @@ public class CoreJobTests : GameTest
         Assert.Equal(1f, (float)EventState("lottery_win", "happened").Value);
         Assert.Contains(Find<NotificationCenter>().EventLogs, l => l.TextID1 == "lottery_win" && l.Day == 2);
         Assert.Equal(playedTime, PlayerPrefs.GetInt("played_time", 0));
+
+        // A saved level above max_level (as after an update lowers it) loads as max_level with that
+        // level's commands, and an objective that this completes is achieved on load.
+        var file = Path.Combine(SaveFolder, "savegame.json");
+        File.WriteAllText(file, File.ReadAllText(file).Replace("\"job.courier.level\":2.0", "\"job.courier.level\":5.0"));
+        Restart();
+        Assert.Equal(3, Courier.Level());
+        Assert.Equal(Courier.Levels[3].dailyCommands, Courier.DailyCommands);
+        Assert.True(GameData.Objectives["courier_career"].Achieved);
     }
 
     [Fact]

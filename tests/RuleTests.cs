@@ -57,6 +57,7 @@ public class RuleTests : GameTest
         Assert.True(owned.Check());
         new ItemCommand(EntityCommandType.Remove, "bicycle").Execute();
         Assert.False(owned.Check());
+        Assert.False(new ItemRequirement("watch", "exist").Check());
     }
 
     [Fact]
@@ -140,6 +141,11 @@ public class RuleTests : GameTest
         new JobCommand(EntityCommandType.Remove, "courier").Execute();
         Assert.Null(Player.Instance.CurrentJob);
         Assert.Equal(new[] { 1f, 0f }, new[] { Courier.Level(), Courier.Experience });
+        var training = new ActivityCommand(EntityCommandType.Change, "gym", "experience", "5") { AllowUndo = true };
+        training.Execute();
+        new ActivityCommand(EntityCommandType.Remove, "gym").Execute();
+        training.UnExecute();
+        Assert.Null(Player.Instance.GetActivity("gym"));
     }
 
     [Fact]

@@ -81,6 +81,9 @@ public class SceneJobTests : GameTest
         Assert.Equal(game.Dark.Header_btn_normal, pause.colors.normalColor);
         Assert.Equal(game.Dark.Header_btn_pressed, pause.colors.pressedColor);
         Assert.Equal(game.Dark.Line, pause.colors.disabledColor);
+        Object.DestroyImmediate(background.gameObject);
+        Click("LightScheme");
+        Assert.Equal(game.Light.Header_btn_normal, pause.colors.normalColor);
     }
 
     [Fact]
@@ -157,6 +160,10 @@ public class SceneJobTests : GameTest
         Host.Run(300);
         Assert.Equal(1f, (float)PlayerCommand.MoneyMultiplier);
         Click("WatchVideo");
+        Host.Run(3);
+        Assert.Equal(2f, (float)PlayerCommand.MoneyMultiplier);
+        Object.DestroyImmediate(Host.Find("HUD/WatchVideo"));
+        Assert.Equal(1f, (float)PlayerCommand.MoneyMultiplier);
     }
 
     [Fact]
@@ -283,7 +290,7 @@ public class SceneJobTests : GameTest
     }
 
     [Fact]
-    public void Job30_ShownWhenTheRequirementTurnsTrue()
+    public void Job30_ShownWhileTheRequirementHolds()
     {
         StartGame();
         var hint = Hidden<EnableRequirement>().gameObject;
@@ -291,11 +298,10 @@ public class SceneJobTests : GameTest
         Assert.False(hint.activeSelf);
         PlayerState("money").Value = 500;
         Assert.True(hint.activeSelf);
-        // A failed check changes nothing: the hint stays.
-        PlayerState("money").Value = 100;
-        Assert.True(hint.activeSelf);
         Host.Frame();
         Assert.EndsWith("YOU CAN AFFORD A TIME MACHINE NOW", Shown("TimeMachineHint/Text"));
+        PlayerState("money").Value = 100;
+        Assert.False(hint.activeSelf);
     }
 
     [Fact]
