@@ -3,9 +3,9 @@ using System.Linq;
 using UnityEngine;
 using UnityStub;
 using Xunit;
-using static CoreJobTests;
+using static CoreTests;
 
-/// <summary>The rules that jobs 1-11 rest on, through the game's objects after StartGame.</summary>
+/// <summary>The rules that the core game rests on, through the game's objects after StartGame.</summary>
 public class RuleTests : GameTest
 {
     static float Count(string item) { var i = Player.Instance.GetItem(item); return i == null ? 0 : i.Count(); }

@@ -6,10 +6,10 @@ using UnityStub;
 using Xunit;
 
 /// <summary>
-/// The scene jobs 12-16 and 23-33 of shared/jobs.md, each through the game's own components on
-/// the start's scene.
+/// The scene parts (pause, exit, colours, sound, notifications, ads, social, checks and UI helpers),
+/// each through the game's own components on the start's scene.
 /// </summary>
-public class SceneJobTests : GameTest
+public class SceneTests : GameTest
 {
     static int Count(string text)
     {
@@ -31,7 +31,7 @@ public class SceneJobTests : GameTest
     }
 
     [Fact]
-    public void Job12_PauseStopsDaysAndBackgroundingSavesAndPauses()
+    public void PauseStopsDaysAndBackgroundingSavesAndPauses()
     {
         StartGame();
         var day = Player.Instance.Day;
@@ -53,7 +53,7 @@ public class SceneJobTests : GameTest
     }
 
     [Fact]
-    public void Job13_ExitSavesThenQuits()
+    public void ExitSavesThenQuits()
     {
         StartGame();
         Days(1);
@@ -66,7 +66,7 @@ public class SceneJobTests : GameTest
     }
 
     [Fact]
-    public void Job14_ColourSchemeFromPrefsAndButtons()
+    public void ColourSchemeFromPrefsAndButtons()
     {
         PlayerPrefs.SetString("ColorScheme", "Light");
         StartGame();
@@ -87,7 +87,7 @@ public class SceneJobTests : GameTest
     }
 
     [Fact]
-    public void Job15_SoundSwitchAndRotationLockAreKept()
+    public void SoundSwitchAndRotationLockAreKept()
     {
         StartGame();
         Click("Sound");
@@ -113,7 +113,7 @@ public class SceneJobTests : GameTest
     }
 
     [Fact]
-    public void Job16_NotificationsShowFadeAndAreReused()
+    public void NotificationsShowFadeAndAreReused()
     {
         StartGame();
         Assert.EndsWith("NEW OBJECTIVE: get a job", Shown("NotificationCenter/objective_open/Text"));
@@ -140,7 +140,7 @@ public class SceneJobTests : GameTest
     }
 
     [Fact]
-    public void Job23_RewardedVideoDoublesMoneyGainsForFiveMinutes()
+    public void RewardedVideoDoublesMoneyGainsForFiveMinutes()
     {
         StartGame();
         Click("take_courier_job");
@@ -167,7 +167,7 @@ public class SceneJobTests : GameTest
     }
 
     [Fact]
-    public void Job24_InterstitialsBannerAndAdsOff()
+    public void InterstitialsBannerAndAdsOff()
     {
         StartGame();
         Click("Pause");
@@ -204,7 +204,7 @@ public class SceneJobTests : GameTest
     }
 
     [Fact]
-    public void Job25_CrossPromotionOpensTheStoreOnce()
+    public void CrossPromotionOpensTheStoreOnce()
     {
         StartGame();
         Click("CrossGameAd/Download");
@@ -216,7 +216,7 @@ public class SceneJobTests : GameTest
     }
 
     [Fact]
-    public void Job26_FacebookEventsAndShares()
+    public void FacebookEventsAndShares()
     {
         StartGame();
         Host.ApplicationPause(true);
@@ -248,7 +248,7 @@ public class SceneJobTests : GameTest
     }
 
     [Fact]
-    public void Job27_AnalyticsAndAttribution()
+    public void AnalyticsAndAttribution()
     {
         StartGame();
         var initialized = Host.Output.IndexOf("Log: GameAnalytics: initialized");
@@ -259,7 +259,7 @@ public class SceneJobTests : GameTest
     }
 
     [Fact]
-    public void Job28_StoreInstallCheckHoldsTheGame()
+    public void StoreInstallCheckHoldsTheGame()
     {
         SceneBuilder.Build(DataFolder, 1);
         Host.Run(4);
@@ -277,7 +277,7 @@ public class SceneJobTests : GameTest
     }
 
     [Fact]
-    public void Job29_PlatformOnlyObjects()
+    public void PlatformOnlyObjects()
     {
         StartGame();
         var hud = Host.Find("HUD");
@@ -290,7 +290,7 @@ public class SceneJobTests : GameTest
     }
 
     [Fact]
-    public void Job30_ShownWhileTheRequirementHolds()
+    public void ShownWhileTheRequirementHolds()
     {
         StartGame();
         var hint = Hidden<EnableRequirement>().gameObject;
@@ -305,7 +305,7 @@ public class SceneJobTests : GameTest
     }
 
     [Fact]
-    public void Job31_ProgressViewsById()
+    public void ProgressViewsById()
     {
         StartGame();
         var first = ProgressView.Get("gym");
@@ -325,7 +325,7 @@ public class SceneJobTests : GameTest
     }
 
     [Fact]
-    public void Job32_ErrorShowsOverTheFader()
+    public void ErrorShowsOverTheFader()
     {
         StartGame();
         var day = Player.Instance.Day;
@@ -338,7 +338,7 @@ public class SceneJobTests : GameTest
     }
 
     [Fact]
-    public void Job33_UiHelpers()
+    public void UiHelpers()
     {
         StartGame();
         // ObjectsVirtualParent: the action buttons follow the panel's enable state.

@@ -15,10 +15,11 @@ using UnityStub;
 using Xunit;
 
 /// <summary>
-/// The server jobs (shared/jobs.md 17-22, 34 and job 2's player info) against the stand-in server
+/// The server's part of the game (chat, profiles, offline income, ban, version check, cheat
+/// reports, replies and the player info of the days) against the stand-in server
 /// run in this process on 127.0.0.1. The server logs to standard output, kept here in m_serverLog.
 /// </summary>
-public class ServerJobTests : GameTest
+public class ServerTests : GameTest
 {
     sealed class LockedWriter : StringWriter
     {
@@ -30,7 +31,7 @@ public class ServerJobTests : GameTest
     readonly TextWriter m_console = Console.Out;
     readonly LockedWriter m_serverLog = new LockedWriter();
 
-    public ServerJobTests()
+    public ServerTests()
     {
         Console.SetOut(m_serverLog);
     }
@@ -116,7 +117,7 @@ public class ServerJobTests : GameTest
         }
     }
 
-    // Job 17 with privileges: both channels, sending, channel filtering and switching, the
+    // Chat with privileges: both channels, sending, channel filtering and switching, the
     // server's system message and removal, and the @name notification only while closed.
     [Fact]
     public void ChatListsChannelsSendsSwitchesRemovesAndNotifiesMentions()
@@ -150,7 +151,7 @@ public class ServerJobTests : GameTest
         Assert.Single(Host.Output, l => l.Contains("CommonNotification(Clone)/Text]"));
     }
 
-    // Job 17 without privileges: only the public channel; a bubble's menu opens only for another
+    // Chat without privileges: only the public channel; a bubble's menu opens only for another
     // player's message; mention fills the input and profile shows that player without gold.
     [Fact]
     public void ChatWithoutPrivilegesListsPublicChannelAndOffersMentionAndProfile()
@@ -183,7 +184,7 @@ public class ServerJobTests : GameTest
         Assert.Null(Host.Find("PlayerInfo/PlayedTime"));
     }
 
-    // Job 18: dashes until the reply, then the other player's stored info; gold and played time
+    // Player profile: dashes until the reply, then the other player's stored info; gold and played time
     // with privileges; online while connected, the last login (local time) once offline.
     [Fact]
     public void PlayerProfileShowsAnotherPlayersInfo()
@@ -219,7 +220,7 @@ public class ServerJobTests : GameTest
         Assert.InRange(DateTime.Now - login, TimeSpan.Zero, TimeSpan.FromMinutes(1));
     }
 
-    // Job 2's server part: on day 5 the player's info goes to the server (not on day 4); the
+    // The days' server part: on day 5 the player's info goes to the server (not on day 4); the
     // profile shows it, a job without levels by its own name.
     [Fact]
     public void PlayerInfoReachesServerEveryFifthDay()
@@ -256,7 +257,7 @@ public class ServerJobTests : GameTest
         return money + 50 * Player.Instance.Day;
     }
 
-    // Job 19: a job with daily money but no time machine pays nothing; with the time machine,
+    // Offline income: a job with daily money but no time machine pays nothing; with the time machine,
     // 20000 minutes away pays every tier (courier $50: 10×20 + 60×10 + 1440×2 + 4320 + 10080/3
     // minutes = 11360 × 50); the window shows it and closes.
     [Fact]
@@ -280,7 +281,7 @@ public class ServerJobTests : GameTest
         Assert.False(GameController.Instance.IsPaused());
     }
 
-    // Job 20: the server's ban disconnects the player and shows the reason over the fader.
+    // The server's ban disconnects the player and shows the reason over the fader.
     [Fact]
     public void BanDisconnectsAndShowsReason()
     {
@@ -294,7 +295,7 @@ public class ServerJobTests : GameTest
         Assert.True(GameController.Instance.IsPaused());
     }
 
-    // Job 21: the same version changes nothing; another one disconnects and shows the notice,
+    // Version check: the same version changes nothing; another one disconnects and shows the notice,
     // which closes.
     [Fact]
     public void VersionCheckDisconnectsOnlyOnAnotherVersion()
@@ -312,7 +313,7 @@ public class ServerJobTests : GameTest
         Assert.False(GameController.Instance.IsPaused());
     }
 
-    // Job 22: after CheatDetected every save reports CHEAT_DETECT, also after a restart; a save
+    // Cheat report: after CheatDetected every save reports CHEAT_DETECT, also after a restart; a save
     // before it reports nothing.
     [Fact]
     public void CheatReportReachesServerOnEverySave()
@@ -336,7 +337,7 @@ public class ServerJobTests : GameTest
         Assert.Equal(3, ServerLogCount("CHEAT_DETECT from player 1"));
     }
 
-    // Job 34: done with the message once one of its type arrives (not another type); after
+    // WaitServerMessage: done with the message once one of its type arrives (not another type); after
     // Dispose it no longer takes messages.
     [Fact]
     public void WaitServerMessageTakesItsTypeUntilDisposed()

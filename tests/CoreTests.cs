@@ -5,8 +5,8 @@ using UnityEngine;
 using UnityStub;
 using Xunit;
 
-/// <summary>Jobs 1-11 of shared/jobs.md, each through the start's scene.</summary>
-public class CoreJobTests : GameTest
+/// <summary>The core game (days, actions, levels, objectives, events, impacts, save and restart), each through the start's scene.</summary>
+public class CoreTests : GameTest
 {
     internal static float S(string name) { return PlayerState(name).Value; }
     internal static Job Courier { get { return GameData.GetJob("courier"); } }
