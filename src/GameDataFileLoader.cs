@@ -450,8 +450,7 @@ public class GameDataFileLoader : MonoBehaviour {
     }
 
     /// <summary>
-    /// Every child node is treated as a state, so a comment or text node here would fail on the
-    /// missing attributes.
+    /// Every child element is treated as a state; comment and text nodes are skipped.
     /// </summary>
     static List<State> ParseStates(XmlNode node, System.Action<State, bool> callback = null)
     {

@@ -31,7 +31,7 @@ public class Impact
             return (int)GetState("duration_left").Value;
         }
 
-        // The events fire only when crossing zero, e.g. 0 -> 5 raises DurationDurationAdd and 1 ->
+        // The events fire only when crossing zero, e.g. 0 -> 5 raises OnImpactDurationAdd and 1 ->
         // 0 raises OnImpactEnd; 3 -> 8 raises neither.
         private set
         {

@@ -129,14 +129,14 @@ public class ProgressView : MonoBehaviour
 			{
 				continue;
 			}
-			RectTransform rectTransform = item.transform as RectTransform;
-			RectTransform rectTransform2 = base.transform as RectTransform;
-			if ((rectTransform.rect.width != 0f) & (rectTransform2.rect.height != 0f) && RectOverlaps(rectTransform, rectTransform2))
+			RectTransform otherRect = item.transform as RectTransform;
+			RectTransform ownRect = base.transform as RectTransform;
+			if ((otherRect.rect.width != 0f) & (ownRect.rect.height != 0f) && RectOverlaps(otherRect, ownRect))
 			{
 				Vector3 localPosition = item.transform.localPosition;
 				// Moves the other view below this one with a 7% gap. For example, height 100 at y
 				// 0 gives y -107.
-				localPosition.y = rectTransform2.localPosition.y - rectTransform2.rect.height * 1.07f;
+				localPosition.y = ownRect.localPosition.y - ownRect.rect.height * 1.07f;
 				item.transform.localPosition = localPosition;
 			}
 		}
@@ -144,9 +144,9 @@ public class ProgressView : MonoBehaviour
 
 	private bool RectOverlaps(RectTransform rectTrans1, RectTransform rectTrans2)
 	{
-		Rect a = new Rect(rectTrans1.localPosition.x, rectTrans1.localPosition.y, rectTrans1.rect.width, rectTrans1.rect.height);
-		Rect value = new Rect(rectTrans2.localPosition.x, rectTrans2.localPosition.y, rectTrans2.rect.width, rectTrans2.rect.height);
-		return a.Overlaps(value);
+		Rect rect1 = new Rect(rectTrans1.localPosition.x, rectTrans1.localPosition.y, rectTrans1.rect.width, rectTrans1.rect.height);
+		Rect rect2 = new Rect(rectTrans2.localPosition.x, rectTrans2.localPosition.y, rectTrans2.rect.width, rectTrans2.rect.height);
+		return rect1.Overlaps(rect2);
 	}
 
 	public static ProgressView Get(string id, bool createNew = true)
